@@ -1,0 +1,13 @@
+using UnityEngine;
+
+/// <summary>
+/// Waits for animation events to hit the animator script on the raider, and pass them on to base controller scripts.
+/// </summary>
+public class PlayerAnimatorInterface : MonoBehaviour
+{
+    private void InterfaceGameOver()
+    {
+        transform.parent.gameObject.GetComponent<PlayerController>().GameOver();
+    }
+
+}
