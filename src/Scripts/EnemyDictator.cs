@@ -264,7 +264,7 @@ public class EnemyDictator : MonoBehaviour
                             enemies[i].Add(aliveEnemiesFlat[flatCount++]);
                         }
                     }
-                    else if (i == numberOfFilesToMakeANiceRectangle - 1 && enemiesAdded < newEnemyCount)
+                    else
                     {
                         enemies[i].Add(enemyPool.GetPooledObject());
                         enemies[i][j].collider2D.enabled = false;
