@@ -35,12 +35,8 @@ namespace UnityEngine
         public void ReadPixels(Rect source, int destX, int destY)
         {
             float scale = Screen.height / 14f;
-            foreach (var sprite in Engine.objects.FindAll(found => found.activeInHierarchy).SelectMany(found => found.components).OfType<SpriteRenderer>())
+            foreach (var sprite in Engine.ActiveComponents().OfType<SpriteRenderer>().Where(sprite => sprite.enabled))
             {
-                if (!sprite.enabled)
-                {
-                    continue;
-                }
                 int centreX = (int)(Screen.width / 2 + sprite.transform.position.x * scale - source.x) + destX;
                 int centreY = (int)(Screen.height / 2 + sprite.transform.position.y * scale - source.y) + destY;
                 for (int x = centreX - 1; x <= centreX + 1; x++)
