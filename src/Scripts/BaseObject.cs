@@ -17,7 +17,7 @@ public abstract class BaseObject : MonoBehaviour
     public float MaxStrafeVelocity = 0.13f;
     public float Radius = 1.5f;
     [HideInInspector]
-    public float Angle = (float)0.5 * Mathf.PI;
+    public float Angle = MathsUtils.HALFPI;
     private ObjectPooler bulletPool;
     public float bulletSpeed = 0.24f;
 

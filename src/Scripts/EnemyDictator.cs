@@ -281,7 +281,7 @@ public class EnemyDictator : MonoBehaviour
     {
         float angleIncrementer = Mathf.PI;
         float angle = angleIncrementer;
-        float angleMovementPerEnemy = (float)0.5 * Mathf.PI / currentEnemiesPerRank;
+        float angleMovementPerEnemy = MathsUtils.HALFPI / currentEnemiesPerRank;
         float radius = 10;
 
         for (int i = 0; i < currentEnemiesPerFile; i++)
@@ -409,7 +409,7 @@ public class EnemyDictator : MonoBehaviour
     /// </summary>
     private void Surround()
     {
-        SpreadOutOverAngle(Mathf.PI * 2);
+        SpreadOutOverAngle(MathsUtils.TWOPI);
     }
 
     private void EndSurround()
@@ -422,7 +422,7 @@ public class EnemyDictator : MonoBehaviour
     /// </summary>
     private void Classic()
     {
-        SpreadOutOverAngle((float)0.5 * Mathf.PI);
+        SpreadOutOverAngle(MathsUtils.HALFPI);
     }
 
     private void EndClassic() { }
@@ -459,15 +459,15 @@ public class EnemyDictator : MonoBehaviour
     /// </summary>
     private void Writhe()
     {
-        float wobbleInterval = (float)0.1;
+        float wobbleInterval = 0.1f;
         for (int i = 0; i < enemies.Count; i++)
         {
             for (int j = 0; j < enemies[i].Count; j++)
             {
                 if (enemies[i][j].collider2D.enabled)
                 {
-                    enemies[i][j].GetComponent<EnemyController>().FileWobble((float)0.5, (float)0.4, wobbleInterval);
-                    wobbleInterval += (float)0.1;
+                    enemies[i][j].GetComponent<EnemyController>().FileWobble(0.5f, 0.4f, wobbleInterval);
+                    wobbleInterval += 0.1f;
                 }
             }
         }

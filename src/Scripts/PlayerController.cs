@@ -38,7 +38,7 @@ public class PlayerController : BaseObject
 
 	private void OnEnable()
 	{
-		Angle = Mathf.PI/2;
+		Angle = MathsUtils.HALFPI;
 		collider2D.enabled = false;
 		Invoke("EnableCollider", 1);
 		Health = godmode ? 999 : startingHealth;
