@@ -23,7 +23,7 @@ public abstract class BaseObject : MonoBehaviour
 
     private void Awake()
     {
-        bulletPool = GameObject.FindGameObjectWithTag("Bullets").GetComponent<ObjectPooler>() as ObjectPooler;
+        bulletPool = GameObject.FindGameObjectWithTag("Bullets").GetComponent<ObjectPooler>();
         transform.position = MathsUtils.GetCoordinateOnCircle(Vector2.zero, Radius, Angle);
         transform.rotation = MathsUtils.GetOrientationInDirectionOfMovement(MathsUtils.GetPerpendicular(transform.position));
     }

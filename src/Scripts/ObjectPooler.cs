@@ -60,7 +60,7 @@ public class ObjectPooler : MonoBehaviour
     private void AddToPool(int amount)
     {
 		int start = pool.Count;
-		for (int i = start, e = start + amount; i < e; i++)
+		for (int i = start; i < start + amount; i++)
         {
             pool.Add((GameObject)Instantiate(pooledObject));
 			pool[i].transform.parent = transform;
