@@ -279,8 +279,8 @@ public class EnemyDictator : MonoBehaviour
 
     private void Spawn()
     {
-        float angleIncrementer = Mathf.PI;
-        float angle = angleIncrementer;
+        float startAngle = Mathf.PI;
+        float angle = startAngle;
         float angleMovementPerEnemy = MathsUtils.HALFPI / currentEnemiesPerRank;
         float radius = 10;
 
@@ -299,7 +299,7 @@ public class EnemyDictator : MonoBehaviour
                 enemies[i][j].SetActive(true);
             }
             radius += distanceBetweenRanks;
-            angle = angleIncrementer;
+            angle = startAngle;
         }
     }
 

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Waits for animation events to hit the animator script on the raider, and pass them on to base controller scripts.
+/// Waits for animation events to hit the animator script on the player's ship, and pass them on to base controller scripts.
 /// </summary>
 public class PlayerAnimatorInterface : MonoBehaviour
 {
